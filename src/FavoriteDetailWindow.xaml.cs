@@ -9,6 +9,7 @@ using System.Windows.Input;
 using System.Windows.Media.Animation;
 using System.Windows.Threading;
 using System.IO;
+using Com.Pelvitia.PC.JALVOTIACommon;
 
 namespace Com.Pelvitia.PC.JALVOTIALauncher.WpfControl
 {
@@ -529,7 +530,7 @@ namespace Com.Pelvitia.PC.JALVOTIALauncher.WpfControl
 			if (this.TaskPanel.Visibility == Visibility.Visible)
 			{
 				int nextPrev = 0;
-				if (direction == GestureWindowBase.FLICK_DIRECTION.Right)
+				if (direction == GestureWindowBase.FLICK_DIRECTION.RIGHT)
 				{
 					nextPrev = 1;
 				}

@@ -1673,4 +1673,38 @@ namespace Com.Pelvitia.PC.JALVOTIALauncher.WpfControl
 
 		delegate void WebImageUpdateProc(WebImageRegisteredEventArgs e);
 	}
+
+	/// <summary>
+	/// FavoritesWindowの文言リソース
+	/// </summary>
+	public class FavoriteWindowStringResources
+	{
+		public string WindowTitle { get; set; }
+
+		public string PreviousPageButtonText { get; set; }
+
+		public string NextPageButtonText { get; set; }
+
+		public string ClassViewButtonText { get; set; }
+
+		public string FlatViewButtonText { get; set; }
+
+		public string RankingViewButtonText { get; set; }
+
+		public string ResetFavoriteOrderButtonText { get; set; }
+
+		public string ResetRankingButtonText { get; set; }
+
+		public string FolderNameEllipsisString { get; set; }
+
+		public string MaximizeLabelText { get; set; }
+
+		public string RestoreLabelText { get; set; }
+
+		public string CloseLabelText { get; set; }
+
+		public string ResetRankingConfirmationMessage { get; set; }
+
+		public string ResetFavoriteOrderConfirmationMessage { get; set; }
+	}
 }

@@ -133,15 +133,7 @@ namespace Com.Pelvitia.PC.JALVOTIALauncher.Library
 		/// </summary>
 		private static IEnumerable<FavoriteDataBase> GetFavorites(FavoriteFolderData folder)
 		{
-			foreach (FavoriteDataBase item in folder.Items)
-			{
-				FavoriteFolderData subFolder = item as FavoriteFolderData;
-				IEnumerable<FavoriteDataBase> favorites = (subFolder != null) ? GetFavorites(subFolder) : new[] { item };
-				foreach (FavoriteDataBase favorite in favorites)
-				{
-					yield return favorite;
-				}
-			}
+			return folder.Items.SelectMany(item => (item is FavoriteFolderData) ? GetFavorites((FavoriteFolderData)item) : new[] { item });
 		}
 	}
 }

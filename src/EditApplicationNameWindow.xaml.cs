@@ -26,6 +26,8 @@ namespace Com.Pelvitia.PC.JALVOTIALauncher.WpfControl
 
 		private void AcceptButton_Click(object sender, RoutedEventArgs e)
 		{
+			// The copy takes the name only here, so its Text getter never refills a cleared box.
+			this.NameTextBox.GetBindingExpression(TextBox.TextProperty).UpdateSource();
 			this.DialogResult = true;
 		}
 

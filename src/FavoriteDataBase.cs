@@ -32,7 +32,7 @@ namespace Com.Pelvitia.PC.JALVOTIALauncher.WpfControl
 		/// </summary>
 		public string Name
 		{
-			get { return System.IO.Path.GetFileNameWithoutExtension(m_path); }
+			get { return this is FavoriteFolderData ? System.IO.Path.GetFileName(m_path) : System.IO.Path.GetFileNameWithoutExtension(m_path); }
 		}
 
 		/// <summary>

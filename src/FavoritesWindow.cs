@@ -681,7 +681,15 @@ namespace Com.Pelvitia.PC.JALVOTIALauncher.WpfControl
 		{
 			if (this.m_closing)
 			{
-				Close();
+				// A cancelled close resets DialogResult, so a chosen favorite is returned again.
+				if (this.TargetUrl != null)
+				{
+					this.DialogResult = true;
+				}
+				else
+				{
+					Close();
+				}
 			}
 		}
 
@@ -1137,7 +1145,9 @@ namespace Com.Pelvitia.PC.JALVOTIALauncher.WpfControl
 						row++;
 					}
 				}
-				int currentPageIndex = GetCurrentPageIndex();
+				// Drag is allowed only in flat view, whose page UpdatePage keeps clamped, even when
+				// there is a single page and no page button is checked.
+				int currentPageIndex = this.m_currentPageIndexOnFlatView;
 				// The bar's cell is turned into an index in the whole list. Example: 4 columns, 12
 				// items per page, page index 1, bar at row 2, column 1 gives 12 + 1 + 2 * 4 = 21.
 				int newPosition = currentPageIndex * m_favoriteItemCountInPage + column + row * FavoriteButtonLayoutGrid.ColumnDefinitions.Count;

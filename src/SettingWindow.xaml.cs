@@ -661,11 +661,11 @@ namespace Com.Pelvitia.PC.JALVOTIALauncher.WpfControl
 					currentIndex++;
 				}
 			}
-			// The target index comes from the bar's row, and Bottom means after the last row.
-			// Removing the item first shifts later indexes down by one. For example, moving index
-			// 1 to the top of row 3 gives 3 - 1 = 2, which places it just before the item that was
-			// at 3.
-			int rowIndex = Grid.GetRow(InsertionBar);
+			// The target index is the bar's column times the row count plus its row, as the slots
+			// fill column 0 first, and Bottom means after the column's last row. Removing the item
+			// first shifts later indexes down by one. For example, moving index 1 to the top of
+			// row 3 in column 0 gives 3 - 1 = 2, which places it just before the item that was at 3.
+			int rowIndex = Grid.GetColumn(InsertionBar) * RegisteredCommandLayoutGrid.RowDefinitions.Count + Grid.GetRow(InsertionBar);
 			if (InsertionBar.VerticalAlignment == VerticalAlignment.Bottom)
 			{
 				rowIndex++;

@@ -12,10 +12,10 @@ namespace Com.Pelvitia.PC.JALVOTIALauncher.WpfControl.Tests
 		public FavoriteDataManagerTests()
 		{
 			m_favoritesFolder = Path.Combine(TestProfile.NewFolder(), "Favorites");
-			Directory.CreateDirectory(Path.Combine(m_favoritesFolder, "Sub"));
+			Directory.CreateDirectory(Path.Combine(m_favoritesFolder, "example.com"));
 			WriteFavorite("b.url", "http://b.example/");
 			WriteFavorite("A.url", "http://a.example/");
-			WriteFavorite(Path.Combine("Sub", "c.url"), "http://c.example/");
+			WriteFavorite(Path.Combine("example.com", "c.url"), "http://c.example/");
 			File.WriteAllText(Path.Combine(m_favoritesFolder, "notes.txt"), "not a favorite");
 		}
 
@@ -41,7 +41,7 @@ namespace Com.Pelvitia.PC.JALVOTIALauncher.WpfControl.Tests
 			var manager = new FavoriteDataManager(m_favoritesFolder);
 
 			FavoriteFolderData root = manager.RootFolder;
-			Assert.Equal(new[] { "Sub", "A", "b" }, root.Items.Select(item => item.Name).ToArray());
+			Assert.Equal(new[] { "example.com", "A", "b" }, root.Items.Select(item => item.Name).ToArray());
 			Assert.Equal(3, root.FavoritesCount);
 			Assert.Null(root.Container);
 			var sub = (FavoriteFolderData)root.Items[0];

@@ -169,10 +169,12 @@ namespace Com.Pelvitia.PC.JALVOTIALauncher.WpfControl
 		protected override void OnMouseLeftButtonDown(System.Windows.Input.MouseButtonEventArgs e)
 		{
 			this.m_movingWindow = true;
-			this.m_moveWindowStartMousePosition = this.PointToScreen(e.GetPosition(this));
+			this.m_moveWindowStartMousePosition = PresentationSource.FromVisual(this).CompositionTarget.TransformFromDevice.Transform(this.PointToScreen(e.GetPosition(this)));
 			this.m_moveWindowStartPosition = new System.Windows.Point(this.Left, this.Top);
 			//マウス移動限界値を設定する
 			Rect r = SystemParameters.WorkArea;
+			// The work area is in device-independent units and ClipCursor takes pixels.
+			r.Transform(PresentationSource.FromVisual(this).CompositionTarget.TransformToDevice);
 			// ClipCursor expects a RECT laid out as left, top, right and bottom. Int32Rect's four
 			// ints sit in that same order, so the Width and Height slots carry right and bottom
 			// here. For example, a work area at 0,0 of size 1920x1040 becomes 0,0,1920,1040.
@@ -196,7 +198,7 @@ namespace Com.Pelvitia.PC.JALVOTIALauncher.WpfControl
 		{
 			if (this.m_movingWindow == true)
 			{
-				System.Windows.Point screenPos = this.PointToScreen(e.GetPosition(this));
+				System.Windows.Point screenPos = PresentationSource.FromVisual(this).CompositionTarget.TransformFromDevice.Transform(this.PointToScreen(e.GetPosition(this)));
 				// The new position is the start position plus the cursor's travel since the press.
 				// For example, if the window started at Left 100 and the cursor moved from 500 to
 				// 530, Left becomes 130.
@@ -414,7 +416,17 @@ namespace Com.Pelvitia.PC.JALVOTIALauncher.WpfControl
 		{
 			// The file is removed before listeners are told. The panels are not restored here, so
 			// the listener decides what the window shows next.
-			File.Delete(this.m_favorite.Path);
+			try
+			{
+				File.Delete(this.m_favorite.Path);
+			}
+			catch (Exception)
+			{
+				// A read-only or locked file keeps the delete panel open and the lock held, as a
+				// failed rename does, so the user can cancel.
+				MessageBox.Show(this.m_stringResources.RegisterFavoriteErrorMessage, this.m_stringResources.WindowTitle, MessageBoxButton.OK);
+				return;
+			}
 			this.OnDeleteFavorite(new FavoriteTaskEventArgs(this.m_favorite));
 
 			// ロック解除
@@ -485,7 +497,7 @@ namespace Com.Pelvitia.PC.JALVOTIALauncher.WpfControl
 			// The window reacts only once the gesture argument has moved more than 10 away from
 			// the last baseline. For example, with a baseline of 100, a value of 111 grows the
 			// window, while 105 or 95 do nothing.
-			if (m_dwArguments < ullArguments - 10)
+			if (m_dwArguments + 10 < ullArguments)
 			{
 				if ((this.Width < this.MaxWidth) && (this.Height < this.MaxHeight))
 				{

@@ -366,6 +366,12 @@ namespace Com.Pelvitia.PC.JALVOTIALauncher.WpfControl
 			// Input priority defers the resize until pending input has been processed.
 			this.Dispatcher.BeginInvoke(new Action(() =>
 			{
+				// Kiosk mode is always maximized, so it is stretched to the new screen again.
+				if (this.m_isRakuP)
+				{
+					this.OnMaximized();
+					return;
+				}
 				Rect workingArea = SystemParameters.WorkArea;
 				Size workingAreaSize = workingArea.Size;
 				// The ratio is only ever reduced to fit the new work area, then raised back to the
@@ -1498,7 +1504,7 @@ namespace Com.Pelvitia.PC.JALVOTIALauncher.WpfControl
 				Rect sizeGripArea = new Rect(this.SizeGripPanel.RenderSize);
 				if (sizeGripArea.Contains(pos))
 				{
-					this.m_startSizeChangingWindowMousePos = this.PointToScreen(e.GetPosition(this));
+					this.m_startSizeChangingWindowMousePos = PresentationSource.FromVisual(this).CompositionTarget.TransformFromDevice.Transform(this.PointToScreen(e.GetPosition(this)));
 					this.m_changingWindowStartSize = new Size(RootGrid.Width * this.m_ratio, RootGrid.Height * this.m_ratio);
 					this.m_sizeChangingWindow = true;
 					CaptureMouse();
@@ -1506,9 +1512,11 @@ namespace Com.Pelvitia.PC.JALVOTIALauncher.WpfControl
 				else
 				{
 					this.m_movingWindow = true;
-					this.m_moveWindowStartMousePosition = this.PointToScreen(e.GetPosition(this));
+					this.m_moveWindowStartMousePosition = PresentationSource.FromVisual(this).CompositionTarget.TransformFromDevice.Transform(this.PointToScreen(e.GetPosition(this)));
 					this.m_moveWindowStartPosition = new Point(this.Left, this.Top);
 					Rect workingArea = SystemParameters.WorkArea;
+					// The work area is in device-independent units and ClipCursor takes pixels.
+					workingArea.Transform(PresentationSource.FromVisual(this).CompositionTarget.TransformToDevice);
 					Int32Rect cursorClipArea = new Int32Rect((int)workingArea.X, (int)workingArea.Y, (int)workingArea.Right, (int)workingArea.Bottom);
 					// The cursor is confined during the drag and released again in
 					// OnMouseLeftButtonUp.
@@ -1523,7 +1531,7 @@ namespace Com.Pelvitia.PC.JALVOTIALauncher.WpfControl
 		{
 			if (this.m_movingWindow)
 			{
-				Point currentPoint = this.PointToScreen(e.GetPosition(this));
+				Point currentPoint = PresentationSource.FromVisual(this).CompositionTarget.TransformFromDevice.Transform(this.PointToScreen(e.GetPosition(this)));
 				this.Left = this.m_moveWindowStartPosition.X + currentPoint.X - this.m_moveWindowStartMousePosition.X;
 				this.Top = this.m_moveWindowStartPosition.Y + currentPoint.Y - this.m_moveWindowStartMousePosition.Y;
 			}
@@ -1536,7 +1544,7 @@ namespace Com.Pelvitia.PC.JALVOTIALauncher.WpfControl
 					this.Cursor = System.Windows.Input.Cursors.SizeNWSE;
 					if (this.m_sizeChangingWindow)
 					{
-						Point currentPoint = this.PointToScreen(e.GetPosition(this));
+						Point currentPoint = PresentationSource.FromVisual(this).CompositionTarget.TransformFromDevice.Transform(this.PointToScreen(e.GetPosition(this)));
 						if (currentPoint != m_startSizeChangingWindowMousePos)
 						{
 							double desiredWindowWidth = this.m_changingWindowStartSize.Width + (currentPoint.X - m_startSizeChangingWindowMousePos.X);
@@ -1622,7 +1630,7 @@ namespace Com.Pelvitia.PC.JALVOTIALauncher.WpfControl
 				// Each change of more than 10 in the gesture argument grows or shrinks the detail
 				// window by 10 px wide, with height in proportion. Half the change is shifted to
 				// Left and Top to keep it centred.
-				if (this.m_dwArguments < ullArguments - 10)
+				if (this.m_dwArguments + 10 < ullArguments)
 				{
 					if (this.m_favoriteDetailWindow.Width < this.m_favoriteDetailWindow.MaxWidth && this.m_favoriteDetailWindow.Height < this.m_favoriteDetailWindow.MaxHeight)
 					{

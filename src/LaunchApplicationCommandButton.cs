@@ -172,13 +172,14 @@ namespace Com.Pelvitia.PC.JALVOTIALauncher.WpfControl
 		/// <returns>32 ビット符号付き整数ハッシュ コード。</returns>
 		public override int GetHashCode()
 		{
-			// A null path hashes like an empty string.
+			// A null path hashes like an empty string. The path is hashed ignoring case, as Equals
+			// compares it.
 			string path = this.Path;
 			if(path == null)
 			{
 				path = string.Empty;
 			}
-			return path.GetHashCode();
+			return StringComparer.CurrentCultureIgnoreCase.GetHashCode(path);
 		}
 
 		/// <summary>
@@ -345,7 +346,11 @@ namespace Com.Pelvitia.PC.JALVOTIALauncher.WpfControl
 				return null;
 			}
 
-			return icon.ToBitmap();
+			// The bitmap is a copy, so the icon's handle is released here.
+			using(icon)
+			{
+				return icon.ToBitmap();
+			}
 		}
 	}
 }

@@ -336,6 +336,7 @@ namespace Com.Pelvitia.PC.JALVOTIALauncher.WpfControl
                     }
                     finally
                     {
+                        PrintTicketConverter.Dispose();
                         if (pDevModeInput != IntPtr.Zero)
                         {
                             Marshal.FreeHGlobal(pDevModeInput);

@@ -102,10 +102,12 @@ namespace Com.Pelvitia.PC.JALVOTIALauncher.WpfControl
 		protected override void OnMouseLeftButtonDown(MouseButtonEventArgs e)
 		{
 			this.m_movingWindow = true;
-			this.m_moveWindowStartMousePosition = this.PointToScreen(e.GetPosition(this));
+			this.m_moveWindowStartMousePosition = PresentationSource.FromVisual(this).CompositionTarget.TransformFromDevice.Transform(this.PointToScreen(e.GetPosition(this)));
 			this.m_moveWindowStartPosition = new Point(this.Left, this.Top);
 
 			Rect workingArea = System.Windows.SystemParameters.WorkArea;
+			// The work area is in device-independent units and ClipCursor takes pixels.
+			workingArea.Transform(PresentationSource.FromVisual(this).CompositionTarget.TransformToDevice);
 			// Int32Rect lines up field-for-field with the native left, top, right, bottom layout,
 			// so Right and Bottom go in the width and height slots. This keeps the cursor, and so
 			// the drag, inside the work area.
@@ -121,9 +123,9 @@ namespace Com.Pelvitia.PC.JALVOTIALauncher.WpfControl
 		{
 			if (this.m_movingWindow)
 			{
-				Point mousePosition = this.PointToScreen(e.GetPosition(this));
-				// New position equals start position plus cursor travel in screen coordinates, so
-				// the grab point stays under the cursor.
+				Point mousePosition = PresentationSource.FromVisual(this).CompositionTarget.TransformFromDevice.Transform(this.PointToScreen(e.GetPosition(this)));
+				// New position equals start position plus cursor travel, both turned from screen
+				// pixels into device-independent units, so the grab point stays under the cursor.
 				this.Left = this.m_moveWindowStartPosition.X + mousePosition.X - this.m_moveWindowStartMousePosition.X;
 				this.Top = this.m_moveWindowStartPosition.Y + mousePosition.Y - this.m_moveWindowStartMousePosition.Y;
 			}

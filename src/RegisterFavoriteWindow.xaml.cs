@@ -178,11 +178,13 @@ namespace Com.Pelvitia.PC.JALVOTIALauncher.WpfControl {
 			m_movingWindow = true;
 			// Screen coordinates are stored because the window moves during the drag, so positions
 			// relative to the window would shift under the pointer.
-			m_moveWindowStartMousePosition = this.PointToScreen(e.GetPosition(this));
+			m_moveWindowStartMousePosition = PresentationSource.FromVisual(this).CompositionTarget.TransformFromDevice.Transform(this.PointToScreen(e.GetPosition(this)));
 			m_moveWindowStartPosition = new Point(this.Left, this.Top);
 
 			// Limit cursor moving area.
 			Rect workArea = System.Windows.SystemParameters.WorkArea;
+			// The work area is in device-independent units and ClipCursor takes pixels.
+			workArea.Transform(PresentationSource.FromVisual(this).CompositionTarget.TransformToDevice);
 			// Int32Rect is passed in place of a Win32 RECT, so its four fields are read as left,
 			// top, right and bottom; that is why Right and Bottom go where Width and Height would
 			// normally be.
@@ -198,7 +200,7 @@ namespace Com.Pelvitia.PC.JALVOTIALauncher.WpfControl {
 
 		protected override void OnMouseMove(MouseEventArgs e) {
 			if (m_movingWindow) {
-				Point pointerPosition = this.PointToScreen(e.GetPosition(this));
+				Point pointerPosition = PresentationSource.FromVisual(this).CompositionTarget.TransformFromDevice.Transform(this.PointToScreen(e.GetPosition(this)));
 				// The window is offset by how far the pointer has moved since the button went
 				// down, not by each move event's step, so small errors do not pile up.
 				Left = m_moveWindowStartPosition.X + pointerPosition.X - m_moveWindowStartMousePosition.X;

@@ -411,7 +411,8 @@ namespace Com.Pelvitia.PC.JALVOTIALauncher.WpfControl
 		/// <param name="canceled">キャンセルされた場合は true。</param>
 		private void FinishLoadingThumbnail(Exception exception, bool canceled)
 		{
-			AsyncCompletedEventArgs e = new AsyncCompletedEventArgs(exception, canceled, null);
+			// The finishing thread is the user state, so the callback can tell a stale run apart.
+			AsyncCompletedEventArgs e = new AsyncCompletedEventArgs(exception, canceled, Thread.CurrentThread);
 			m_requestingContext.Post(m_loadThumbnailCompletedCallback, e);
 		}
 
@@ -454,8 +455,13 @@ namespace Com.Pelvitia.PC.JALVOTIALauncher.WpfControl
 		/// <param name="state"></param>
 		private void LoadThumbnailCompletedCallback(object state)
 		{
-			// Runs on the requesting thread. The thread is marked finished first, so a restart
-			// below can create a new one.
+			// Runs on the requesting thread. A run that CancelLoadThumbnail already joined and
+			// cleared is ignored, as a newer thread may be running. Otherwise the thread is marked
+			// finished first, so a restart below can create a new one.
+			if ((state as AsyncCompletedEventArgs).UserState != m_loadThread)
+			{
+				return;
+			}
 			m_loadThread = null;
 
 			//キューにまだ要求が積まれていたら、再開。

@@ -260,14 +260,15 @@ namespace Com.Pelvitia.PC.JALVOTIALauncher.WpfControl
 			m_movingWindow = true;
 			// Screen coordinates are stored so the drag delta is unaffected by the window moving
 			// under the cursor.
-			m_moveWindowStartMousePosition = PointToScreen(e.GetPosition(this));
+			m_moveWindowStartMousePosition = PresentationSource.FromVisual(this).CompositionTarget.TransformFromDevice.Transform(PointToScreen(e.GetPosition(this)));
 			m_moveWindowStartPosition = new Point(Left, Top);
 
 			//カーソルの移動範囲を作業領域に限定する
 			Rect workarea = SystemParameters.WorkArea;
-			// Int32Rect takes a width and height, but the right and bottom edges are passed. This
-			// only matches the work area when it starts at 0,0, and the values are in
-			// device-independent units, not pixels.
+			// ClipCursor takes pixels, so the device-independent work area is turned into them.
+			// Int32Rect's four fields are read as the left, top, right and bottom of a RECT, so
+			// the right and bottom edges go in the width and height slots.
+			workarea.Transform(PresentationSource.FromVisual(this).CompositionTarget.TransformToDevice);
 			Int32Rect rect = new Int32Rect((int)workarea.X, (int)workarea.Y, (int)workarea.Right, (int)workarea.Bottom);
 			ClipCursor(ref rect);
 
@@ -285,7 +286,7 @@ namespace Com.Pelvitia.PC.JALVOTIALauncher.WpfControl
 		{
 			if (m_movingWindow)
 			{
-				Point delta = PointToScreen(e.GetPosition(this));
+				Point delta = PresentationSource.FromVisual(this).CompositionTarget.TransformFromDevice.Transform(PointToScreen(e.GetPosition(this)));
 
 				// New position equals the start position plus how far the cursor has moved.
 				// Example: a window at 100,100 pressed at 150,110 and moved to 170,130 ends at

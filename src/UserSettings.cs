@@ -93,7 +93,19 @@ namespace Com.Pelvitia.PC.JALVOTIALauncher.WpfControl
         /// <summary>
         /// Launcher時のコマンドボタン
         /// </summary>
+        [XmlIgnore()]
         public List<CommandButtonBase> LauncherModeCommands { get; set; }
+
+        /// <summary>
+        /// XMLに保存するLauncher時のコマンドボタン。XmlSerializer would add a list's items to the
+        /// defaults the constructor put there, but it sets an array whole, so loading replaces them.
+        /// </summary>
+        [XmlArray("LauncherModeCommands")]
+        public CommandButtonBase[] SerializedLauncherModeCommands
+        {
+            get { return LauncherModeCommands.ToArray(); }
+            set { LauncherModeCommands = new List<CommandButtonBase>(value); }
+        }
 
         /// <summary>
         /// デフォルトのコマンドボタンを設定する

@@ -58,10 +58,10 @@ namespace Com.Pelvitia.PC.JALVOTIALauncher.WpfControl
 		/// <summary>
 		/// 文言変更
 		/// </summary>
-		/// <param name="thisResources"></param>
-		public void SetStringResources(FavoriteDetailWindowStringResources thisResources)
+		/// <param name="stringResources"></param>
+		public void SetStringResources(FavoriteDetailWindowStringResources stringResources)
 		{
-			this.m_stringResources = thisResources;
+			this.m_stringResources = stringResources;
 			this.Title = this.m_stringResources.WindowTitle;
 
 			this.ShowFavoriteButton.Content = this.m_stringResources.ShowFavoriteButtonText;
@@ -95,19 +95,19 @@ namespace Com.Pelvitia.PC.JALVOTIALauncher.WpfControl
 			this.PreviousFavoriteButton.IsEnabled = hasPreviousFavorite;
 			this.NextFavoriteButton.IsEnabled = hasNextFavorite;
 
-			FavoriteThumbnailData thisData = new FavoriteThumbnailData(favorite);
+			FavoriteThumbnailData thumbnailData = new FavoriteThumbnailData(favorite);
 			WebImageFileData imageData;
 			if (WebImageManager.Instance.GetWebImageFileData(this.m_favorite.Url, out imageData) == true)
 			{
-				thisData.Thumbnail = this.GetThumbnail(imageData.Path);
+				thumbnailData.Thumbnail = this.GetThumbnail(imageData.Path);
 			}
 			else
 			{
 				// The loading image stays in place until WebImageRegistered delivers a file whose
 				// URL matches this favourite.
-				thisData.Thumbnail = this.Resources["LoadingImage"] as BitmapSource;
+				thumbnailData.Thumbnail = this.Resources["LoadingImage"] as BitmapSource;
 			}
-			this.DataContext = thisData;
+			this.DataContext = thumbnailData;
 		}
 
 		/// <summary>
@@ -121,17 +121,17 @@ namespace Com.Pelvitia.PC.JALVOTIALauncher.WpfControl
 			// before it touches the DataContext.
 			this.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new WebImageUpdateProc(delegate(WebImageRegisteredEventArgs arg)
 				{
-					FavoriteThumbnailData thisData = this.DataContext as FavoriteThumbnailData;
-					if (thisData == null)
+					FavoriteThumbnailData thumbnailData = this.DataContext as FavoriteThumbnailData;
+					if (thumbnailData == null)
 					{
 						return;
 					}
 
 					// The URL comparison ignores case. An image registered for another favourite
 					// is ignored.
-					if (string.Compare(thisData.FavoriteData.Url, arg.ImageData.URL, StringComparison.CurrentCultureIgnoreCase) == 0)
+					if (string.Compare(thumbnailData.FavoriteData.Url, arg.ImageData.URL, StringComparison.CurrentCultureIgnoreCase) == 0)
 					{
-						thisData.Thumbnail = this.GetThumbnail(arg.ImageData.Path);
+						thumbnailData.Thumbnail = this.GetThumbnail(arg.ImageData.Path);
 					}
 				}),
 				e);
@@ -172,17 +172,17 @@ namespace Com.Pelvitia.PC.JALVOTIALauncher.WpfControl
 			this.m_moveWindowStartMousePosition = PresentationSource.FromVisual(this).CompositionTarget.TransformFromDevice.Transform(this.PointToScreen(e.GetPosition(this)));
 			this.m_moveWindowStartPosition = new System.Windows.Point(this.Left, this.Top);
 			//マウス移動限界値を設定する
-			Rect r = SystemParameters.WorkArea;
+			Rect workArea = SystemParameters.WorkArea;
 			// The work area is in device-independent units and ClipCursor takes pixels.
-			r.Transform(PresentationSource.FromVisual(this).CompositionTarget.TransformToDevice);
+			workArea.Transform(PresentationSource.FromVisual(this).CompositionTarget.TransformToDevice);
 			// ClipCursor expects a RECT laid out as left, top, right and bottom. Int32Rect's four
 			// ints sit in that same order, so the Width and Height slots carry right and bottom
 			// here. For example, a work area at 0,0 of size 1920x1040 becomes 0,0,1920,1040.
-			Int32Rect screen = new Int32Rect((int)r.X, (int)r.Y, (int)r.Right, (int)r.Bottom);
+			Int32Rect clipCursorArea = new Int32Rect((int)workArea.X, (int)workArea.Y, (int)workArea.Right, (int)workArea.Bottom);
 			// This keeps the cursor inside the work area for the whole drag, so the window cannot
 			// be dragged under the taskbar or off screen. The clip stays in force until
 			// OnMouseLeftButtonUp releases it.
-			ClipCursor(ref screen);
+			ClipCursor(ref clipCursorArea);
 			// Capture lets move and button-up events keep reaching this window when the cursor
 			// runs ahead of it. Without it, a fast drag could lose the button-up and leave the
 			// cursor clipped.

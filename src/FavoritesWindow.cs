@@ -307,9 +307,9 @@ namespace Com.Pelvitia.PC.JALVOTIALauncher.WpfControl
 			// KIOSK対応[AG_LCD]ここまで
 		}
 
-		public void SetStringResources(FavoriteWindowStringResources thisResources, FavoriteDetailWindowStringResources detailWindowResources)
+		public void SetStringResources(FavoriteWindowStringResources stringResources, FavoriteDetailWindowStringResources detailWindowResources)
 		{
-			this.m_stringResources = thisResources;
+			this.m_stringResources = stringResources;
 			this.m_detailWindowStringResources = detailWindowResources;
 			this.Title = m_stringResources.WindowTitle;
 			this.TitleLabel.Text = m_stringResources.WindowTitle;
@@ -620,32 +620,32 @@ namespace Com.Pelvitia.PC.JALVOTIALauncher.WpfControl
 				// 選択されているページIndexをPageNumberRadioButtonの真ん中にセットする
 				// 中央のラジオボタンのページIndex
 				int selectPageIndex = pageIndex - m_pageNumberRadioButtons.Length / 2;
-				for (int radioButtonIndex2 = 0; radioButtonIndex2 < m_pageNumberRadioButtons.Length; radioButtonIndex2++)
+				for (int radioButtonIndex = 0; radioButtonIndex < m_pageNumberRadioButtons.Length; radioButtonIndex++)
 				{
 					// ラジオボタンのページIndex
-					int currentRadioButtonPageIndex = selectPageIndex + radioButtonIndex2;
+					int currentRadioButtonPageIndex = selectPageIndex + radioButtonIndex;
 					// Content is stored as a boxed int. PageNumberRadioButton_Checked,
 					// GetCurrentPageIndex and the drag handlers all unbox it with (int), so it
 					// must stay an int.
-					m_pageNumberRadioButtons[radioButtonIndex2].Content = (currentRadioButtonPageIndex + 1);
+					m_pageNumberRadioButtons[radioButtonIndex].Content = (currentRadioButtonPageIndex + 1);
 					if (currentRadioButtonPageIndex == pageIndex)
 					{
 						// Checking a button raises PageNumberRadioButton_Checked, which re-enters
 						// UpdatePage. Content is set first, so that nested call reads the same
 						// page number.
-						m_pageNumberRadioButtons[radioButtonIndex2].IsChecked = true;
+						m_pageNumberRadioButtons[radioButtonIndex].IsChecked = true;
 					}
 					else
 					{
-						m_pageNumberRadioButtons[radioButtonIndex2].IsChecked = false;
+						m_pageNumberRadioButtons[radioButtonIndex].IsChecked = false;
 					}
 					if (0 <= currentRadioButtonPageIndex && currentRadioButtonPageIndex < pageCount)
 					{
-						m_pageNumberRadioButtons[radioButtonIndex2].Visibility = Visibility.Visible;
+						m_pageNumberRadioButtons[radioButtonIndex].Visibility = Visibility.Visible;
 					}
 					else
 					{
-						m_pageNumberRadioButtons[radioButtonIndex2].Visibility = Visibility.Collapsed;
+						m_pageNumberRadioButtons[radioButtonIndex].Visibility = Visibility.Collapsed;
 					}
 				}
 				if (pageIndex <= 0)
@@ -1057,12 +1057,12 @@ namespace Com.Pelvitia.PC.JALVOTIALauncher.WpfControl
 			if (e.Data.GetDataPresent(typeof(FavoriteData)))
 			{
 				e.Effects = DragDropEffects.Move;
-				Point grigPoints = GetFavoriteButtonLayoutGridPosition(e);
+				Point gridPosition = GetFavoriteButtonLayoutGridPosition(e);
 				// Converts the pointer position to cell units, then rounds the column, so a
 				// pointer past the middle of a cell targets the gap to its right. Example: x = 1.6
 				// cells gives column 2, with the bar on the left of column 2. Anything at 3.5 or
 				// more rounds to 4, which is clamped to the last column with the bar on the right.
-				int column = (int)Math.Round(grigPoints.X, MidpointRounding.AwayFromZero);
+				int column = (int)Math.Round(gridPosition.X, MidpointRounding.AwayFromZero);
 				if (column >= FavoriteButtonLayoutGrid.ColumnDefinitions.Count)
 				{
 					column = FavoriteButtonLayoutGrid.ColumnDefinitions.Count - 1;
@@ -1080,7 +1080,7 @@ namespace Com.Pelvitia.PC.JALVOTIALauncher.WpfControl
 				}
 				// The row is truncated rather than rounded, so the whole height of a cell belongs
 				// to that row.
-				int row = (int)grigPoints.Y;
+				int row = (int)gridPosition.Y;
 				if (row >= FavoriteButtonLayoutGrid.RowDefinitions.Count)
 				{
 					row = FavoriteButtonLayoutGrid.RowDefinitions.Count - 1;

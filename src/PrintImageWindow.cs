@@ -174,17 +174,17 @@ namespace Com.Pelvitia.PC.JALVOTIALauncher.WpfControl
             string fileName = DateTime.Today.ToString("yyyyMMdd");
             string tmp = fileName + m_stringResources.JpegFileExtension;
             m_filePath = System.IO.Path.Combine(folderPath, tmp);
-            int num = 2;
+            int sequenceNumber = 2;
             // A directory with the same name also counts as taken, since a file could not be
             // written there.
             while (File.Exists(m_filePath) || Directory.Exists(m_filePath))
             {
                 tmp = fileName
                     + m_stringResources.FileSequenceNumberPrefix
-                    + num.ToString(System.Globalization.CultureInfo.InvariantCulture.NumberFormat)
+                    + sequenceNumber.ToString(System.Globalization.CultureInfo.InvariantCulture.NumberFormat)
                     + m_stringResources.JpegFileExtension;
                 m_filePath = System.IO.Path.Combine(folderPath, tmp);
-                num++;
+                sequenceNumber++;
             }
             FilePathTextBox.Text = m_filePath;
         }
@@ -292,14 +292,12 @@ namespace Com.Pelvitia.PC.JALVOTIALauncher.WpfControl
                 //プリンタのドキュメントプロパティダイアログを表示する
                 if (OpenPrinter(printQueue.FullName, out hPrinter, IntPtr.Zero) != 0)
                 {
-                    PrintTicketConverter PrintTicketConverter;
-
-                    PrintTicketConverter = new PrintTicketConverter(printQueue.FullName, PrintTicketConverter.MaxPrintSchemaVersion);
+                    PrintTicketConverter printTicketConverter = new PrintTicketConverter(printQueue.FullName, PrintTicketConverter.MaxPrintSchemaVersion);
                     PrintTicket printTicket = (printQueue.UserPrintTicket != null) ?
                         printQueue.UserPrintTicket : printQueue.DefaultPrintTicket;
                     // The current ticket, or the queue default, is turned into a DEVMODE so the
                     // driver dialog opens with the settings already chosen.
-                    byte[] devModeBytes = PrintTicketConverter.ConvertPrintTicketToDevMode(printTicket, BaseDevModeType.UserDefault);
+                    byte[] devModeBytes = printTicketConverter.ConvertPrintTicketToDevMode(printTicket, BaseDevModeType.UserDefault);
 
                     IntPtr pDevModeInput = IntPtr.Zero;
                     IntPtr pDevModeOutput = IntPtr.Zero;
@@ -326,7 +324,7 @@ namespace Com.Pelvitia.PC.JALVOTIALauncher.WpfControl
                             byte[] devModeBytesOutput = new byte[sizeNeeded];
                             Marshal.Copy(pDevModeOutput, devModeBytesOutput, 0, sizeNeeded);
 
-                            PrintTicket newPrintTicket = PrintTicketConverter.ConvertDevModeToPrintTicket(
+                            PrintTicket newPrintTicket = printTicketConverter.ConvertDevModeToPrintTicket(
                                 devModeBytesOutput, PrintTicketScope.JobScope);
                             // The ticket is set on the queue object held by the ComboBox, so
                             // preview, print and the value kept in s_printer all see it.
@@ -336,7 +334,7 @@ namespace Com.Pelvitia.PC.JALVOTIALauncher.WpfControl
                     }
                     finally
                     {
-                        PrintTicketConverter.Dispose();
+                        printTicketConverter.Dispose();
                         if (pDevModeInput != IntPtr.Zero)
                         {
                             Marshal.FreeHGlobal(pDevModeInput);

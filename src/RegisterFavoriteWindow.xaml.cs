@@ -33,12 +33,12 @@ namespace Com.Pelvitia.PC.JALVOTIALauncher.WpfControl {
 			base.OnInitialized(e);
 		}
 
-		public void SetStringResources(RegisterFavoriteWindowStringResources thisResources) {
-			m_stringResources = thisResources;
-			Title = thisResources.WindowTitle;
-			MessageLabel.Text = thisResources.RegisterConfirmationMessage;
-			RegisterButton.Content = thisResources.RegisterButtonText;
-			CancelButton.Content = thisResources.CancelButtonText;
+		public void SetStringResources(RegisterFavoriteWindowStringResources stringResources) {
+			m_stringResources = stringResources;
+			Title = stringResources.WindowTitle;
+			MessageLabel.Text = stringResources.RegisterConfirmationMessage;
+			RegisterButton.Content = stringResources.RegisterButtonText;
+			CancelButton.Content = stringResources.CancelButtonText;
 		}
 
 		public string FavoriteName {
@@ -85,12 +85,12 @@ namespace Com.Pelvitia.PC.JALVOTIALauncher.WpfControl {
 				}
 
 				BitmapSource croppedImage = m_image;
-				double contorolRatio = ImageControl.Height / ImageControl.Width;
+				double controlRatio = ImageControl.Height / ImageControl.Width;
 				double imageRatio = (double)m_image.PixelHeight / (double)m_image.PixelWidth;
-				if (contorolRatio < imageRatio) {     // 絵が細長いことになるので、画像を切り取る
+				if (controlRatio < imageRatio) {     // 絵が細長いことになるので、画像を切り取る
 					// Keeps the full width and the top part of the picture. For a 1000x1000 image
 					// in the 240x180 control the ratio is 0.75, so the kept area is 1000x750.
-					Int32Rect sourceRect = new Int32Rect(0, 0, m_image.PixelWidth, (int)(m_image.PixelWidth * contorolRatio));
+					Int32Rect sourceRect = new Int32Rect(0, 0, m_image.PixelWidth, (int)(m_image.PixelWidth * controlRatio));
 					croppedImage = new CroppedBitmap(m_image, sourceRect);
 				}
 
@@ -108,19 +108,19 @@ namespace Com.Pelvitia.PC.JALVOTIALauncher.WpfControl {
 			// Typed names are rejected rather than cleaned, unlike names set through FavoriteName,
 			// so the user sees what will be saved.
 			char[] invalidChars = Path.GetInvalidFileNameChars();
-			string scaffolding = NameTextBox.Text;
+			string favoriteName = NameTextBox.Text;
 			foreach (char invalidChar in invalidChars) {
-				if (scaffolding.Contains(invalidChar)) {
+				if (favoriteName.Contains(invalidChar)) {
 					MessageBox.Show(m_stringResources.InvalidFileNameMessage, m_stringResources.WindowTitle, MessageBoxButton.OK);
 					return;
 				}
 			}
 
 			string favoritesFolderPath = Environment.GetFolderPath(Environment.SpecialFolder.Favorites);
-			scaffolding = Path.Combine(favoritesFolderPath, scaffolding + ".url");
+			string favoriteFilePath = Path.Combine(favoritesFolderPath, favoriteName + ".url");
 
 			bool newRegister = true;
-			if (File.Exists(scaffolding)) {
+			if (File.Exists(favoriteFilePath)) {
 				// Any answer other than Yes leaves the existing file untouched and keeps the
 				// dialog open.
 				if (MessageBox.Show(m_stringResources.OverWriteConfirmationMessage, m_stringResources.WindowTitle, MessageBoxButton.YesNo) != MessageBoxResult.Yes) {
@@ -133,8 +133,8 @@ namespace Com.Pelvitia.PC.JALVOTIALauncher.WpfControl {
 			if (!newRegister) {
 				// The old shortcut is read before it is overwritten, so the cached data for the
 				// previous URL can still be found and removed.
-				var favoriteData = new FavoriteData(scaffolding);
-				FavoriteDisplayCountManager.Instance.Remove(scaffolding);
+				var favoriteData = new FavoriteData(favoriteFilePath);
+				FavoriteDisplayCountManager.Instance.Remove(favoriteFilePath);
 				WebImageManager.Instance.RemoveWebImageFileData(favoriteData.Url);
 			}
 
@@ -143,7 +143,7 @@ namespace Com.Pelvitia.PC.JALVOTIALauncher.WpfControl {
 				IWshURLShortcut urlShortcut;
 				try {
 					wsh = new WshShell();
-					urlShortcut = (IWshURLShortcut)wsh.CreateShortcut(scaffolding);
+					urlShortcut = (IWshURLShortcut)wsh.CreateShortcut(favoriteFilePath);
 					urlShortcut.TargetPath = UrlLabel.Text;
 					urlShortcut.Save();
 				} catch (PathTooLongException) {

@@ -251,21 +251,21 @@ namespace Com.Pelvitia.PC.JALVOTIALauncher.WpfControl
         /// <returns>アイコンが含まれたファイル内でのインデックス</returns>
         private static int GetShortcutIconPath(string pathLink, ref string iconPath)
         {
-            int i = 0;
+            int iconIndex = 0;
 
             // Any failure leaves iconPath unchanged and returns index 0.
             try
             {
                 var shortcut = new ShortcutFileHelper(pathLink);
                 iconPath = shortcut.IconPath;
-                i = shortcut.IconIndex;
+                iconIndex = shortcut.IconIndex;
             }
             catch
             {
                 ;
             }
 
-            return i;
+            return iconIndex;
         }
 
         /// <summary>
@@ -565,10 +565,10 @@ namespace Com.Pelvitia.PC.JALVOTIALauncher.WpfControl
 
         protected virtual void OnPropertyChanged(PropertyChangedEventArgs e)
         {
-            var h = this.PropertyChanged;
-            if (h != null)
+            var handler = this.PropertyChanged;
+            if (handler != null)
             {
-                h(this, e);
+                handler(this, e);
             }
         }
     }

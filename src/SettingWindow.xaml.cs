@@ -359,14 +359,14 @@ namespace Com.Pelvitia.PC.JALVOTIALauncher.WpfControl
 				return;
 			}
 
-			CommandButtonBase appValue = m_checkedRegisteredCommandRadioButton.DataContext as CommandButtonBase;
-			if (appValue != null)
+			CommandButtonBase commandButton = m_checkedRegisteredCommandRadioButton.DataContext as CommandButtonBase;
+			if (commandButton != null)
 			{
 				EditApplicationNameWindow window = new EditApplicationNameWindow(m_stringResources);
 				window.Owner = this;
 				// The dialog edits a copy, so Cancel leaves the slot's command untouched. On OK
 				// the copy replaces it.
-				window.DataContext = appValue.Clone();
+				window.DataContext = commandButton.Clone();
 				bool? dialogResult = window.ShowDialog();
 				if (dialogResult == true)
 				{
@@ -639,14 +639,14 @@ namespace Com.Pelvitia.PC.JALVOTIALauncher.WpfControl
 		private void RegisteredCommandLayoutGrid_Drop(object sender, DragEventArgs e)
 		{
 			// Only data set by the drag start in this window is accepted.
-			CommandButtonBase values = e.Data.GetData(typeof(CommandButtonBase)) as CommandButtonBase;
-			if (values == null)
+			CommandButtonBase draggedCommand = e.Data.GetData(typeof(CommandButtonBase)) as CommandButtonBase;
+			if (draggedCommand == null)
 			{
 				return;
 			}
 
 			List<CommandButtonBase> commands = new List<CommandButtonBase>();
-			int valuesRowIndex = 0;
+			int draggedCommandIndex = 0;
 			int currentIndex = 0;
 			foreach (UIElement uiElem in RegisteredCommandLayoutGrid.Children)
 			{
@@ -654,9 +654,9 @@ namespace Com.Pelvitia.PC.JALVOTIALauncher.WpfControl
 				if (radioButton != null)
 				{
 					commands.Add(radioButton.DataContext as CommandButtonBase);
-					if (radioButton.DataContext == values)
+					if (radioButton.DataContext == draggedCommand)
 					{
-						valuesRowIndex = currentIndex;
+						draggedCommandIndex = currentIndex;
 					}
 					currentIndex++;
 				}
@@ -665,21 +665,21 @@ namespace Com.Pelvitia.PC.JALVOTIALauncher.WpfControl
 			// fill column 0 first, and Bottom means after the column's last row. Removing the item
 			// first shifts later indexes down by one. For example, moving index 1 to the top of
 			// row 3 in column 0 gives 3 - 1 = 2, which places it just before the item that was at 3.
-			int rowIndex = Grid.GetColumn(InsertionBar) * RegisteredCommandLayoutGrid.RowDefinitions.Count + Grid.GetRow(InsertionBar);
+			int targetIndex = Grid.GetColumn(InsertionBar) * RegisteredCommandLayoutGrid.RowDefinitions.Count + Grid.GetRow(InsertionBar);
 			if (InsertionBar.VerticalAlignment == VerticalAlignment.Bottom)
 			{
-				rowIndex++;
+				targetIndex++;
 			}
-			if (valuesRowIndex < rowIndex)
+			if (draggedCommandIndex < targetIndex)
 			{
-				rowIndex--;
+				targetIndex--;
 			}
 
-			commands.RemoveAt(valuesRowIndex);
-			commands.Insert(rowIndex, values);
+			commands.RemoveAt(draggedCommandIndex);
+			commands.Insert(targetIndex, draggedCommand);
 
 			// Rebuilds the slots and keeps the moved command checked.
-			InitializeRegisterdCommands(commands, values);
+			InitializeRegisterdCommands(commands, draggedCommand);
 		}
 
 		private void RegisteredCommandLayoutGrid_DragLeave(object sender, DragEventArgs e)

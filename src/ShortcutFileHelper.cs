@@ -56,22 +56,22 @@ namespace Com.Pelvitia.PC.JALVOTIALauncher.WpfControl
 			{
 				// IconLocation has the form "file,index". The last comma is used, so commas inside
 				// the file name are kept.
-				var lastIndexCronma = shortcut.IconLocation.LastIndexOf(',');
+				var lastCommaIndex = shortcut.IconLocation.LastIndexOf(',');
 				// A leading comma means there is no icon file, so the icon is taken from the
 				// target.
-				if(lastIndexCronma == 0)
+				if(lastCommaIndex == 0)
 				{
 					this.IconPath = shortcut.TargetPath;
 				}
 				else
 				{
-					this.IconPath = shortcut.IconLocation.Substring(0, lastIndexCronma);
+					this.IconPath = shortcut.IconLocation.Substring(0, lastCommaIndex);
 					this.IconPath = Environment.ExpandEnvironmentVariables(this.IconPath);
 				}
 
 				// For "C:\a.dll,5" this gives "5", so IconIndex is 5. int.Parse throws on a
 				// non-numeric index.
-				var iconIndexString = shortcut.IconLocation.Substring(lastIndexCronma + 1);
+				var iconIndexString = shortcut.IconLocation.Substring(lastCommaIndex + 1);
 				IconIndex = int.Parse(iconIndexString);
 
 				//アイコンのインデックスが-1の場合は0とする

@@ -300,8 +300,8 @@ namespace Com.Pelvitia.PC.JALVOTIALauncher.WpfControl
 			//スケーリングのためのビットマップを生成
 			using (FileStream fileStream = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite | FileShare.Delete))
 			{
-				BitmapDecoder decorder = BitmapDecoder.Create(fileStream, BitmapCreateOptions.IgnoreImageCache, BitmapCacheOption.Default);
-				original = decorder.Frames[0];
+				BitmapDecoder decoder = BitmapDecoder.Create(fileStream, BitmapCreateOptions.IgnoreImageCache, BitmapCacheOption.Default);
+				original = decoder.Frames[0];
 
 				//スケーリング！
 				thumbnail = GetScaleTransformedBitmap(original, width, height, keepAspectRatio);
@@ -329,13 +329,13 @@ namespace Com.Pelvitia.PC.JALVOTIALauncher.WpfControl
 			if (resizedWidth != 0 && resizedHeight != 0 && keepAspectRatio)
 			{
 				//高さを合わせる
-				double xSacale = (double)resizedWidth / source.PixelWidth;
+				double xScale = (double)resizedWidth / source.PixelWidth;
 				double yScale = (double)resizedHeight / source.PixelHeight;
 
-				if (xSacale < yScale)
+				if (xScale < yScale)
 				{
 					// Casting to int truncates, so a tiny scale can produce 0 pixels.
-					resizedHeight = (int)(source.PixelHeight * xSacale);
+					resizedHeight = (int)(source.PixelHeight * xScale);
 				}
 				else
 				{

@@ -286,13 +286,13 @@ namespace Com.Pelvitia.PC.JALVOTIALauncher.WpfControl
 		{
 			if (m_movingWindow)
 			{
-				Point delta = PresentationSource.FromVisual(this).CompositionTarget.TransformFromDevice.Transform(PointToScreen(e.GetPosition(this)));
+				Point mousePosition = PresentationSource.FromVisual(this).CompositionTarget.TransformFromDevice.Transform(PointToScreen(e.GetPosition(this)));
 
 				// New position equals the start position plus how far the cursor has moved.
 				// Example: a window at 100,100 pressed at 150,110 and moved to 170,130 ends at
 				// 120,120.
-				Left = m_moveWindowStartPosition.X + delta.X - m_moveWindowStartMousePosition.X;
-				Top = m_moveWindowStartPosition.Y + delta.Y - m_moveWindowStartMousePosition.Y;
+				Left = m_moveWindowStartPosition.X + mousePosition.X - m_moveWindowStartMousePosition.X;
+				Top = m_moveWindowStartPosition.Y + mousePosition.Y - m_moveWindowStartMousePosition.Y;
 			}
 			base.OnMouseMove(e);
 		}

@@ -19,7 +19,7 @@ namespace Com.Pelvitia.PC.JALVOTIALauncher.WpfControl
 		/// <summary>
 		/// 表示する画像のサイズ。
 		/// </summary>
-		public Size m_imageSize;
+		private Size m_imageSize;
 
 		/// <summary>
 		/// マウスの位置。

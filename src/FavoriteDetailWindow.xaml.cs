@@ -146,9 +146,7 @@ namespace Com.Pelvitia.PC.JALVOTIALauncher.WpfControl
 		/// <returns>サムネイル画像</returns>
 		private BitmapSource GetThumbnail(string path)
 		{
-			BitmapSource thumbnailImage = ThumbnailLoader.GetThumbnail(path, 0, 0, true);
-
-			return thumbnailImage;
+			return ThumbnailLoader.GetThumbnail(path, 0, 0, true);
 		}
 
 		/// <summary>
@@ -541,14 +539,9 @@ namespace Com.Pelvitia.PC.JALVOTIALauncher.WpfControl
 			// delete panels are open it is hidden, so a flick cannot change the item being edited.
 			if (this.TaskPanel.Visibility == Visibility.Visible)
 			{
-				int nextPrev = 0;
-				if (direction == GestureWindowBase.FLICK_DIRECTION.RIGHT)
-				{
-					nextPrev = 1;
-				}
 				// A right flick goes to the next favourite, and any other direction goes to the
 				// previous one.
-				this.InternalChangeFavorite((nextPrev == 0) ? false : true);
+				this.InternalChangeFavorite(direction == GestureWindowBase.FLICK_DIRECTION.RIGHT);
 			}
 		}
 

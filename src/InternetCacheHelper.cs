@@ -68,9 +68,8 @@ namespace Com.Pelvitia.PC.JALVOTIALauncher.WpfControl
                 {
                     // The buffer holds the struct followed by its strings, so it is sized from
                     // cbBytes and not from the struct size.
-                    IntPtr pEntry2 = Marshal.AllocHGlobal(cbBytes);
-                    pEntry = pEntry2;
-                    if (GetUrlCacheEntryInfo(url, pEntry2, out cbBytes))
+                    pEntry = Marshal.AllocHGlobal(cbBytes);
+                    if (GetUrlCacheEntryInfo(url, pEntry, out cbBytes))
                     {
                         INTERNET_CACHE_ENTRY_INFO entryInfo =
                             (INTERNET_CACHE_ENTRY_INFO)Marshal.PtrToStructure(pEntry, typeof(INTERNET_CACHE_ENTRY_INFO));

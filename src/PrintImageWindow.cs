@@ -172,18 +172,16 @@ namespace Com.Pelvitia.PC.JALVOTIALauncher.WpfControl
             // suffixes start at 2: base + FileSequenceNumberPrefix + "2" + extension, then 3, and
             // so on.
             string fileName = DateTime.Today.ToString("yyyyMMdd");
-            string tmp = fileName + m_stringResources.JpegFileExtension;
-            m_filePath = System.IO.Path.Combine(folderPath, tmp);
+            m_filePath = System.IO.Path.Combine(folderPath, fileName + m_stringResources.JpegFileExtension);
             int sequenceNumber = 2;
             // A directory with the same name also counts as taken, since a file could not be
             // written there.
             while (File.Exists(m_filePath) || Directory.Exists(m_filePath))
             {
-                tmp = fileName
+                m_filePath = System.IO.Path.Combine(folderPath, fileName
                     + m_stringResources.FileSequenceNumberPrefix
                     + sequenceNumber.ToString(System.Globalization.CultureInfo.InvariantCulture.NumberFormat)
-                    + m_stringResources.JpegFileExtension;
-                m_filePath = System.IO.Path.Combine(folderPath, tmp);
+                    + m_stringResources.JpegFileExtension);
                 sequenceNumber++;
             }
             FilePathTextBox.Text = m_filePath;

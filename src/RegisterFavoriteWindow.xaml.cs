@@ -86,7 +86,7 @@ namespace Com.Pelvitia.PC.JALVOTIALauncher.WpfControl {
 
 				BitmapSource croppedImage = m_image;
 				double controlRatio = ImageControl.Height / ImageControl.Width;
-				double imageRatio = (double)m_image.PixelHeight / (double)m_image.PixelWidth;
+				double imageRatio = (double)m_image.PixelHeight / m_image.PixelWidth;
 				if (controlRatio < imageRatio) {     // 絵が細長いことになるので、画像を切り取る
 					// Keeps the full width and the top part of the picture. For a 1000x1000 image
 					// in the 240x180 control the ratio is 0.75, so the kept area is 1000x750.
@@ -101,7 +101,7 @@ namespace Com.Pelvitia.PC.JALVOTIALauncher.WpfControl {
 		private void NameTextBox_TextChanged(object sender, TextChangedEventArgs e) {
 			// An empty name cannot be registered, because it would produce a file called only
 			// ".url".
-			RegisterButton.IsEnabled = !string.IsNullOrEmpty(NameTextBox.Text) ? true : false;
+			RegisterButton.IsEnabled = !string.IsNullOrEmpty(NameTextBox.Text);
 		}
 
 		private void RegisterButton_Click(object sender, RoutedEventArgs e) {

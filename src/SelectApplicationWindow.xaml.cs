@@ -64,15 +64,12 @@ namespace Com.Pelvitia.PC.JALVOTIALauncher.WpfControl
             if((currentCommand != null) && (currentCommand.IsControlCommand))
             {
                 this.SelectFunctionRadioButton.IsChecked = true;
-                if (currentCommand != null)
+                foreach (var r in radioButtons)
                 {
-                    foreach (var r in radioButtons)
+                    if (currentCommand.Equals(r.DataContext))
                     {
-                        if (currentCommand.Equals(r.DataContext))
-                        {
-                            r.IsChecked = true;
-                            break;
-                        }
+                        r.IsChecked = true;
+                        break;
                     }
                 }
             }
@@ -118,20 +115,17 @@ namespace Com.Pelvitia.PC.JALVOTIALauncher.WpfControl
         /// </summary>
         void ApplicationSearchThreadProc()
         {
-            var solvedShortcut = new List<string>();
             var shortcutFiles = new List<string>();
             {
                 string shortcutDir = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
                 shortcutDir = System.IO.Path.Combine(shortcutDir, this.m_stringResources.ProgramFolderSubPath);
-                var shortcutFilesTmp = SelectApplicationWindow.GetFiles(shortcutDir, "*" + this.m_stringResources.ShortcutFileExtension, System.IO.SearchOption.AllDirectories);
-                shortcutFiles.AddRange(shortcutFilesTmp);
+                shortcutFiles.AddRange(SelectApplicationWindow.GetFiles(shortcutDir, "*" + this.m_stringResources.ShortcutFileExtension, System.IO.SearchOption.AllDirectories));
             }
 
             {
                 string shortcutDir = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
                 shortcutDir = System.IO.Path.Combine(shortcutDir, this.m_stringResources.ProgramFolderSubPath);
-                var shortcutFilesTmp = SelectApplicationWindow.GetFiles(shortcutDir, "*" + this.m_stringResources.ShortcutFileExtension, System.IO.SearchOption.AllDirectories);
-                shortcutFiles.AddRange(shortcutFilesTmp);
+                shortcutFiles.AddRange(SelectApplicationWindow.GetFiles(shortcutDir, "*" + this.m_stringResources.ShortcutFileExtension, System.IO.SearchOption.AllDirectories));
             }
 
             // The flag is checked between phases and before each shortcut, so a close during the
@@ -262,7 +256,6 @@ namespace Com.Pelvitia.PC.JALVOTIALauncher.WpfControl
             }
             catch
             {
-                ;
             }
 
             return iconIndex;
@@ -295,8 +288,7 @@ namespace Com.Pelvitia.PC.JALVOTIALauncher.WpfControl
                 string dir = stack.Pop();
                 try
                 {
-                    string[] filesTmp = System.IO.Directory.GetFiles(dir, searchPattern);
-                    files.AddRange(filesTmp);
+                    files.AddRange(System.IO.Directory.GetFiles(dir, searchPattern));
                 }
                 catch (UnauthorizedAccessException)
                 {
@@ -457,14 +449,13 @@ namespace Com.Pelvitia.PC.JALVOTIALauncher.WpfControl
             // once both the location and the name are non-empty.
             if(this.SelectFunctionRadioButton.IsChecked ??false)
             {
-                this.AcceptButton.IsEnabled =
-                    (this.SelectApplicationRadioButton.Tag != null)? true : false;
+                this.AcceptButton.IsEnabled = this.SelectApplicationRadioButton.Tag != null;
             }
             else if (this.SelectApplicationRadioButton.IsChecked ?? false)
             {
                 this.AcceptButton.IsEnabled =
-                    (!string.IsNullOrEmpty(this.ApplicationLocationTextBox.Text) &&
-                    !string.IsNullOrEmpty(this.ApplicationNameTextBox.Text))? true : false;
+                    !string.IsNullOrEmpty(this.ApplicationLocationTextBox.Text) &&
+                    !string.IsNullOrEmpty(this.ApplicationNameTextBox.Text);
             }
             else
             {

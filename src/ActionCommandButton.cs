@@ -104,7 +104,7 @@ namespace Com.Pelvitia.PC.JALVOTIALauncher.WpfControl
 		}
 
 		//複製を生成する
-		public ActionCommandButton Clone()
+		public new ActionCommandButton Clone()
 		{
 			// A shallow copy: the clone shares the same m_action delegate.
 			return (ActionCommandButton)this.MemberwiseClone();

@@ -187,7 +187,7 @@ namespace Com.Pelvitia.PC.JALVOTIALauncher.WpfControl
 		/// 浅いコピーとなります。
 		/// </summary>
 		/// <returns>現在のオブジェクトのコピー。</returns>
-		public LaunchApplicationCommandButton Clone()
+		public new LaunchApplicationCommandButton Clone()
 		{
 			// A shallow copy, so the bitmaps and sources are shared with the original.
 			return (LaunchApplicationCommandButton)this.MemberwiseClone();
